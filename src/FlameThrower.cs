@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class FlameThrower : MonoBehaviour {
+	public float Damage;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Freezer : MonoBehaviour {
+	public float FrozenTime;
+	public float FreezeDamage;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GlobalScript : MonoBehaviour {
+	public GameObject Gem;
+	public Sounds SoundsComponent;
+}

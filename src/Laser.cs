@@ -1,0 +1,6 @@
+using UnityEngine;
+using Vectrosity;
+
+public class Laser : MonoBehaviour {
+	public VectorLine Line;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Sounds : MonoBehaviour {
+	public AudioClip BubblePop;
+	public AudioClip EnemyDeathSound;
+}
