@@ -42,8 +42,8 @@ public class Gem : MonoBehaviour {
                 GemCollectParticle.transform.position = hit.transform.position;
 
                 // Adds one to the encrypted saved gem total.
-                int Gemdata = ES2.Load<int>("gemsdata.es?encrypt=true&password=CHANGE_ME_PASSWORD");
-                ES2.Save(Gemdata + 1, "gemsdata.es?encrypt=true&password=CHANGE_ME_PASSWORD");
+                int Gemdata = ES2.Load<int>("gemsdata.es?encrypt=true&password=SAVE_PASSWORD");
+                ES2.Save(Gemdata + 1, "gemsdata.es?encrypt=true&password=SAVE_PASSWORD");
 
                 UpdateGems();
 
@@ -56,7 +56,7 @@ public class Gem : MonoBehaviour {
     public void UpdateGems()
     {
         GameObject TotalGems = GameObject.FindWithTag("TotalGems");
-        TotalGems.GetComponent<Text>().text = ES2.Load<int>("gemsdata.es?encrypt=true&password=CHANGE_ME_PASSWORD").ToString();
+        TotalGems.GetComponent<Text>().text = ES2.Load<int>("gemsdata.es?encrypt=true&password=SAVE_PASSWORD").ToString();
     }
 
     IEnumerator HideGem(GameObject Gem)
