@@ -191,6 +191,11 @@ public class UIScript : MonoBehaviour {
 		}
 	}
 	public void ClosePremiumWindow(){
+		foreach (GameObject Window in PremiumWindow) {
+			if (Window.activeSelf) {
+				Window.GetComponent<UIAnimations> ().ZoomOut ();
+			}
+		}
 	}
 	public void CloseRareGemsWindow(){
 		PlayerPrefs.SetInt ("RareGemsWindow", 1);
