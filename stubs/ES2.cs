@@ -16,17 +16,17 @@ public static class ES2
 	public static void Save<T> (T value, string path)
 	{
 		Parse (path, out string file, out string tag, out string password);
-		Dictionary<string, string> values = Read (file);
+		Dictionary<string, string> values = Pairs.Read (file);
 		string text = Convert.ToString (value, CultureInfo.InvariantCulture);
 		values[tag] = password == null ? text : Seal (text, password);
-		File.WriteAllLines (file, values.Select (pair => pair.Key + "=" + pair.Value));
+		Pairs.Write (file, values);
 	}
 
 	// A missing file or tag gives default(T); a value sealed under another password throws.
 	public static T Load<T> (string path)
 	{
 		Parse (path, out string file, out string tag, out string password);
-		if (!Read (file).TryGetValue (tag, out string text)) return default (T);
+		if (!Pairs.Read (file).TryGetValue (tag, out string text)) return default (T);
 		return (T)Convert.ChangeType (password == null ? text : Open (text, password), typeof (T), CultureInfo.InvariantCulture);
 	}
 
@@ -41,10 +41,6 @@ public static class ES2
 		tag = query.GetValueOrDefault ("tag", "");
 		password = query.GetValueOrDefault ("encrypt") == "true" ? query.GetValueOrDefault ("password", "") : null;
 	}
-
-	static Dictionary<string, string> Read (string file) => File.Exists (file)
-		? File.ReadAllLines (file).Select (line => line.Split ('=', 2)).ToDictionary (pair => pair[0], pair => pair[1])
-		: new Dictionary<string, string> ();
 
 	// Nonce (12 bytes), tag (16 bytes), then the cipher text, as base64.
 	static string Seal (string text, string password)

@@ -233,16 +233,24 @@ namespace UnityEngine
 	{
 		const string Store = "playerprefs.txt";
 		static Dictionary<string, string> prefs;
-		static Dictionary<string, string> Prefs => prefs ??= File.Exists (Store)
-			? File.ReadAllLines (Store).Select (line => line.Split ('=', 2)).ToDictionary (pair => pair[0], pair => pair[1])
-			: new Dictionary<string, string> ();
+		static Dictionary<string, string> Prefs => prefs ??= Pairs.Read (Store);
 
 		public static int GetInt (string key) => Prefs.TryGetValue (key, out string value) ? int.Parse (value, CultureInfo.InvariantCulture) : 0;
 		public static void SetInt (string key, int value) => SetString (key, value.ToString (CultureInfo.InvariantCulture));
 		public static string GetString (string key) => Prefs.GetValueOrDefault (key, "");
 		public static void SetString (string key, string value) { Prefs[key] = value; Write (); }
 		public static void DeleteAll () { Prefs.Clear (); Write (); }
-		static void Write () => File.WriteAllLines (Store, Prefs.Select (pair => pair.Key + "=" + pair.Value));
+		static void Write () => Pairs.Write (Store, Prefs);
+	}
+
+	// A text file of one key=value a line, as PlayerPrefs and the ES2 replacement keep them.
+	internal static class Pairs
+	{
+		internal static Dictionary<string, string> Read (string file) => File.Exists (file)
+			? File.ReadAllLines (file).Select (line => line.Split ('=', 2)).ToDictionary (pair => pair[0], pair => pair[1])
+			: new Dictionary<string, string> ();
+		internal static void Write (string file, Dictionary<string, string> pairs) =>
+			File.WriteAllLines (file, pairs.Select (pair => pair.Key + "=" + pair.Value));
 	}
 
 	public static class Input
