@@ -47,7 +47,7 @@ public static class ES2
 	{
 		byte[] plain = Encoding.UTF8.GetBytes (text), data = new byte[28 + plain.Length];
 		RandomNumberGenerator.Fill (data.AsSpan (0, 12));
-		using AesGcm aes = new AesGcm (SHA256.HashData (Encoding.UTF8.GetBytes (password)), 16);
+		using AesGcm aes = new AesGcm (Key (password), 16);
 		aes.Encrypt (data.AsSpan (0, 12), plain, data.AsSpan (28), data.AsSpan (12, 16));
 		return Convert.ToBase64String (data);
 	}
@@ -55,10 +55,12 @@ public static class ES2
 	static string Open (string text, string password)
 	{
 		byte[] data = Convert.FromBase64String (text), plain = new byte[data.Length - 28];
-		using AesGcm aes = new AesGcm (SHA256.HashData (Encoding.UTF8.GetBytes (password)), 16);
+		using AesGcm aes = new AesGcm (Key (password), 16);
 		aes.Decrypt (data.AsSpan (0, 12), data.AsSpan (28), data.AsSpan (12, 16), plain);
 		return Encoding.UTF8.GetString (plain);
 	}
+
+	static byte[] Key (string password) => SHA256.HashData (Encoding.UTF8.GetBytes (password));
 }
 
 public static class UniqueObjectManager
