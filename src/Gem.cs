@@ -47,7 +47,7 @@ public class Gem : MonoBehaviour {
 
                 UpdateGems();
 
-                StartCoroutine(HideGem(hit.transform.gameObject));
+                hit.transform.GetComponent<Gem>().StartCoroutine(HideGem(hit.transform.gameObject));
             }
         }
 	

@@ -111,8 +111,8 @@ public class UIScript : MonoBehaviour {
 	public void AddBonusCoins(){
 		Application.OpenURL ("itms-apps://itunes.apple.com/app/protect-the-tree/idAPP_STORE_ID");
 
-		// Sets money to 500 outright rather than adding to it.
-		PlayerPrefs.SetInt ("money", 500);
+		// Adds 500 to money.
+		PlayerPrefs.SetInt ("money", PlayerPrefs.GetInt ("money") + 500);
 		PlayerPrefs.SetInt ("RateDontAskAgain",1);
 	}
 	public void DontAskAgain(){

@@ -200,13 +200,19 @@ public class JobTests
 		}
 		GameObject gem = GameObject.FindWithTag ("Gem");
 		Assert.Equal (new Vector3 (20, 0.52f, 1), gem.transform.position);
+		GameObject second = (GameObject)Object.Instantiate (gem, new Vector3 (20, 0.52f, 3), gem.transform.rotation);
 		Engine.Click (new Vector3 (20, 1, 0));
 		Scenes.Wait (0.1f);
 		Assert.Equal ("20", Get<Text> ("TotalGems").text);
 		Press ("MenuButton");
 		Assert.Equal ("20", Get<Text> ("TotalGems").text);
+		// The second gem is tapped while the first still shrinks.
+		Engine.Click (new Vector3 (20, 3, 0));
 		Scenes.Wait (0.5f);
 		Assert.True (gem == null);
+		Assert.Equal (21, ES2.Load<int> (Gems));
+		Scenes.Wait (0.2f);
+		Assert.True (second == null);
 	}
 
 	[Fact]
@@ -322,9 +328,10 @@ public class JobTests
 		Assert.Equal (1, PlayerPrefs.GetInt ("RateDontAskAgain"));
 		Assert.Equal (0, PlayerPrefs.GetInt ("money"));
 		PlayerPrefs.DeleteAll ();
+		PlayerPrefs.SetInt ("money", 600);
 		Press ("RateButton");
 		Assert.Equal (1, PlayerPrefs.GetInt ("RateDontAskAgain"));
-		Assert.Equal (500, PlayerPrefs.GetInt ("money"));
+		Assert.Equal (1100, PlayerPrefs.GetInt ("money"));
 	}
 
 	[Fact]
