@@ -33,7 +33,7 @@ namespace UnityEngine
 		public static void Destroy (Object obj) => Engine.doomed.Add ((GameObject)obj);
 		public static void DontDestroyOnLoad (Object obj) => ((GameObject)obj).kept = true;
 		public static T[] FindObjectsOfType<T> () where T : Component =>
-			Engine.objects.Where (o => o.activeInHierarchy).SelectMany (o => o.components.OfType<T> ()).ToArray ();
+			GameObject.Active.SelectMany (o => o.components.OfType<T> ()).ToArray ();
 	}
 
 	public class GameObject : Object
@@ -77,7 +77,7 @@ namespace UnityEngine
 			return copy;
 		}
 
-		static IEnumerable<GameObject> Active => Engine.objects.Where (o => o.activeInHierarchy);
+		internal static IEnumerable<GameObject> Active => Engine.objects.Where (o => o.activeInHierarchy);
 		public static GameObject Find (string name) => Active.FirstOrDefault (o => o.name == name);
 		public static GameObject FindWithTag (string tag) => Active.FirstOrDefault (o => o.tag == tag);
 		public static GameObject FindGameObjectWithTag (string tag) => FindWithTag (tag);
