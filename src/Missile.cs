@@ -125,7 +125,7 @@ public class Missile : MonoBehaviour
 
                 Projectile2.gameObject.SetActive (true);
 				Projectile2.transform.position = FirePoint.transform.position;
-				Projectile2.GetComponent<MissileProjectile> ().fired = true;
+				Projectile2.fired = true;
 			}
 		}
 	}

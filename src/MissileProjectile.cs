@@ -84,7 +84,7 @@ public class MissileProjectile : MonoBehaviour
 		{
 			GameObject BlastObject = MissileComponent.Blast;
 
-            if (build.GetComponent<Missile>().Blast)
+            if (BlastObject)
             {
                 // Toggling the shared blast off and on restarts its effect. A new hit moves it
                 // away from the previous one.

@@ -27,10 +27,10 @@ public class preloader : MonoBehaviour {
 	public IEnumerator LoadingBarAnimation(){
 		float speed = 5f;
 		float t = 0f;
-		slider.GetComponent<Slider> ().value = 0;
+		slider.value = 0;
 		// Fills over 5 s of scaled time, then zooms the first child out.
-		while (slider.GetComponent<Slider> ().value != 1f) {
-			slider.GetComponent<Slider> ().value = Mathf.Lerp (0, 1f, t / speed);
+		while (slider.value != 1f) {
+			slider.value = Mathf.Lerp (0, 1f, t / speed);
 			t += Time.deltaTime;
 			yield return null;
 		}
