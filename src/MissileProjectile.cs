@@ -66,7 +66,7 @@ public class MissileProjectile : MonoBehaviour
 		if( target)
 		{
 			// Unlike the turret, the missile pitches fully toward the aim point.
-			transform.LookAt (new Vector3(targetlook.transform.position.x, targetlook.transform.position.y, targetlook.transform.position.z));
+			transform.LookAt (targetlook.transform.position);
 			transform.position = Vector3.MoveTowards (transform.position, targetlook.transform.position, MissileComponent.FireSpeed * Time.deltaTime);
 
 			// If the enemy died some other way, the missile is flagged so the tower recalls it.

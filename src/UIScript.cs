@@ -75,8 +75,7 @@ public class UIScript : MonoBehaviour {
 
 
 		// Places the tutorial pointer over a world tile by converting it to screen space.
-		Vector3 WorldPos = Camera.main.WorldToScreenPoint(IntroTutorialTilePosition);
-		IntroTutorial.transform.position = new Vector3 (WorldPos.x, WorldPos.y, WorldPos.z);
+		IntroTutorial.transform.position = Camera.main.WorldToScreenPoint(IntroTutorialTilePosition);
 
 		// The premium offer appears only after the gems window was dismissed, for non-premium
 		// players with more than three deaths or quits, then the counter resets to 0.
