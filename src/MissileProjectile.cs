@@ -16,7 +16,7 @@ public class MissileProjectile : MonoBehaviour
     
     private AudioSource AudioComponent;
 	private Missile MissileComponent;
-	private Targeter TargetComponent;
+	private Targeter TargeterComponent;
 	private TowerCoins TowerCoinsComponent;
 
 	private Text CoinsCollectText;
@@ -27,7 +27,7 @@ public class MissileProjectile : MonoBehaviour
 		AudioComponent = GetComponent<AudioSource> ();
 
 		MissileComponent = build.GetComponent<Missile> ();
-		TargetComponent = build.GetComponent<Targeter> ();
+		TargeterComponent = build.GetComponent<Targeter> ();
 		TowerCoinsComponent = build.GetComponent<TowerCoins> ();
 		CoinsCollectText = TowerCoinsComponent.CoinsCollect.transform.GetChild (1).GetComponent<Text> ();
 	}
@@ -56,9 +56,9 @@ public class MissileProjectile : MonoBehaviour
 	{
 		// The target is locked on the first frame of flight. Later retargeting by the tower does
 		// not change it.
-		if( target == null && TargetComponent.TheTarget)
+		if( target == null && TargeterComponent.TheTarget)
 		{
-			target = TargetComponent.TheTarget.gameObject;
+			target = TargeterComponent.TheTarget.gameObject;
 			
             targetlook = target.gameObject.transform.GetChild(0).transform.GetChild(0).gameObject;
 		}
@@ -150,11 +150,11 @@ public class MissileProjectile : MonoBehaviour
 
 				// The missile returns to the fire point on its next frame.
 				fired = false;
-				TargetComponent.badguys.Remove (collision.gameObject);
-				TargetComponent.airenemies.Remove (collision.gameObject);
+				TargeterComponent.badguys.Remove (collision.gameObject);
+				TargeterComponent.airenemies.Remove (collision.gameObject);
 				// Removing the enemy from both lists and clearing TheTarget lets the targeter
 				// choose a new target.
-				TargetComponent.TheTarget = null;
+				TargeterComponent.TheTarget = null;
 
 				collision.gameObject.GetComponent<Enemy> ().EnemyKill ();
 			}
@@ -162,9 +162,9 @@ public class MissileProjectile : MonoBehaviour
             // Money is paid on every hit, not only on kills.
             GameObject.FindWithTag("Money").GetComponent<Money>().AddMoney(2);
 
-            int TotalKillMoney = PlayerPrefs.GetInt ("RoundMoneyEarned");
-            ++TotalKillMoney;
-            PlayerPrefs.SetInt("RoundMoneyEarned" , TotalKillMoney);
+            int RoundMoneyEarned = PlayerPrefs.GetInt ("RoundMoneyEarned");
+            ++RoundMoneyEarned;
+            PlayerPrefs.SetInt("RoundMoneyEarned" , RoundMoneyEarned);
 			
 			// Tells the tower's ResetTower to recall this missile.
 			impact = true;
