@@ -208,11 +208,11 @@ public class UIScript : MonoBehaviour {
 		ES2.Delete("enemy.es");
 
 		GameObject[] AllTowers = GameObject.FindGameObjectsWithTag ("Tower");
-		foreach(GameObject AddTower in AllTowers)
+		foreach(GameObject Tower in AllTowers)
 		{
             // Towers are removed from the tracked set before saving so the next load starts
             // without them.
-            UniqueObjectManager.CreatedObjects.Remove(AddTower);
+            UniqueObjectManager.CreatedObjects.Remove(Tower);
 		}
 		GameObject.FindGameObjectWithTag ("SaveManager").GetComponent<UniqueSaveManager> ().Save ();
 
@@ -221,40 +221,40 @@ public class UIScript : MonoBehaviour {
 
 		ShowLoader ();
 		// The best round for the current map is updated only when this run's round is higher.
-		int TempRound = PlayerPrefs.GetInt ("CurrentRound");
+		int CurrentRound = PlayerPrefs.GetInt ("CurrentRound");
 		if (PlayerPrefs.GetString ("map") == "meadow_island") {
 			int BestRound = PlayerPrefs.GetInt ("BestRound");
-			if (TempRound > BestRound) {
-				PlayerPrefs.SetInt ("BestRound", TempRound);
+			if (CurrentRound > BestRound) {
+				PlayerPrefs.SetInt ("BestRound", CurrentRound);
 			}
 		}
 		if (PlayerPrefs.GetString ("map") == "candy_island") {
 			int BestRound = PlayerPrefs.GetInt ("CandyBestRound");
-			if (TempRound > BestRound) {
-				PlayerPrefs.SetInt ("CandyBestRound", TempRound);
+			if (CurrentRound > BestRound) {
+				PlayerPrefs.SetInt ("CandyBestRound", CurrentRound);
 			}
 		}
 		if (PlayerPrefs.GetString ("map") == "mini_island") {
 			int BestRound = PlayerPrefs.GetInt ("MiniBestRound");
-			if (TempRound > BestRound) {
-				PlayerPrefs.SetInt ("MiniBestRound", TempRound);
+			if (CurrentRound > BestRound) {
+				PlayerPrefs.SetInt ("MiniBestRound", CurrentRound);
 			}
 		}
 		// The scene reloads after two seconds, leaving time for the loader to appear.
 		StartCoroutine(RestartMap());
 	}
-	public void BackgroundMusic(GameObject This){
+	public void BackgroundMusic(GameObject MusicButton){
 		// A value of 0 means music is on; the toggle flips the flag and fades the camera's
 		// AudioSource.
 		if (PlayerPrefs.GetInt ("BackgroundMusic") == 0) {
-			This.transform.GetChild (0).transform.gameObject.SetActive (false);
-			This.transform.GetChild (1).transform.gameObject.SetActive (true);
+			MusicButton.transform.GetChild (0).transform.gameObject.SetActive (false);
+			MusicButton.transform.GetChild (1).transform.gameObject.SetActive (true);
 			PlayerPrefs.SetInt ("BackgroundMusic", 1);
 			StartCoroutine(DisableBackgroundMusic());
 		} else {
 			PlayerPrefs.SetInt ("BackgroundMusic", 0);
-			This.transform.GetChild (0).transform.gameObject.SetActive (true);
-			This.transform.GetChild (1).transform.gameObject.SetActive (false);
+			MusicButton.transform.GetChild (0).transform.gameObject.SetActive (true);
+			MusicButton.transform.GetChild (1).transform.gameObject.SetActive (false);
 			StartCoroutine(EnableBackgroundMusic());
 		}
 	}
