@@ -42,8 +42,8 @@ public class Gem : MonoBehaviour {
                 GemCollectParticle.transform.position = hit.transform.position;
 
                 // Adds one to the encrypted saved gem total.
-                int Gemdata = ES2.Load<int>("gemsdata.es?encrypt=true&password=SAVE_PASSWORD");
-                ES2.Save(Gemdata + 1, "gemsdata.es?encrypt=true&password=SAVE_PASSWORD");
+                int Gems = ES2.Load<int>("gemsdata.es?encrypt=true&password=SAVE_PASSWORD");
+                ES2.Save(Gems + 1, "gemsdata.es?encrypt=true&password=SAVE_PASSWORD");
 
                 UpdateGems();
 
