@@ -49,7 +49,7 @@ public class MissileProjectile : MonoBehaviour
 
 	private void SetProjectileToFirePoint()
 	{
-		transform.position = build.transform.GetComponent<Missile>().FirePoint.transform.position;
+		transform.position = MissileComponent.FirePoint.transform.position;
 	}
 
 	private void FireProjectile()
